@@ -21,6 +21,19 @@ namespace Pentamino
 
 
     // -------------------------------------------------------------------
+    // FileObject class
+    // -------------------------------------------------------------------
+
+    class FileObject
+    {
+        // The file DataFile works on and its open reader and writer, if any
+        public string FilePath;
+        public System.IO.BinaryReader BinReader;
+        public System.IO.BinaryWriter BinWriter;
+    }
+
+
+    // -------------------------------------------------------------------
     // DataFile class
     // -------------------------------------------------------------------
 

@@ -104,6 +104,9 @@ namespace Pentamino
 
         private void PadViewDlg_MouseMove(object sender, MouseEventArgs e)
         {
+            // A stylus moves only while it touches the screen; a mouse moves with no button down
+            if (e.Button == MouseButtons.None)
+                return;
             PadView pv = Program.Manager.GetActiveView();
             pv.OnTipMove(e.X, e.Y);
             Invalidate();
@@ -935,5 +938,7 @@ namespace Pentamino
                 }
             }
         }
+
+        private int m_usedCount;
     }
 }
