@@ -36,6 +36,8 @@ namespace Pentamino
         public void ScatterFigures()
         {
             ((GamePadCtrl)m_padCtrl).PlaceFigures();
+            // Docks and levels follow the new places, as after loading a sketch.
+            ((GamePadCtrl)m_padCtrl).TryDropAllFigures();
             ReDraw();
         }
 

@@ -126,9 +126,9 @@ namespace Pentamino
                     case LineDirection.SlopeRightDown:
                     case LineDirection.SlopeLeftUp:
                     case LineDirection.SlopeLeftDown:
-                        // On a diagonal the figure's side of the stroke decides between a quarter
-                        // turn and a half turn.
-                        res = pos == PointPosition.RightSide ? StylusCommand.Rotate90 : StylusCommand.Rotate180;
+                        // On a diagonal the figure's side of the stroke decides the quarter turn:
+                        // clockwise on the right side, counterclockwise on the left.
+                        res = pos == PointPosition.RightSide ? StylusCommand.RotateClockWise : StylusCommand.RotateCounterClockWise;
                         break;
                 }
                 return res;
