@@ -46,30 +46,7 @@ namespace Pentamino
 
                 for (int i = 0; i < 12; i++)
                 {
-                    FigureExp figExp = new FigureExp();
-
-                    // Sub-tags are consumed but not matched; fields are taken by position, so the
-                    // order must stay as SaveSolution writes it.
-                    this.CheckForTag(binReader, FCC_FigExportX);
-                    figExp.OffsetX = this.ReadNumber(binReader);
-
-                    this.CheckForTag(binReader, FCC_FigExportY);
-                    figExp.OffsetY = this.ReadNumber(binReader);
-
-                    this.CheckForTag(binReader, FCC_FigExportType);
-                    figExp.Type = (FigureType)this.ReadNumber(binReader);
-
-                    this.CheckForTag(binReader, FCC_FigExportCells);
-                    byte[] cells = this.ReadArray(binReader);
-
-                    // Convert set of indexes of set cells into format used by FigureExp. Format is [x, y][s, t].
-                    for (int icell = 0; icell < cells.Length; icell += 2)
-                    {
-                        // Bytes come in (x, y) pairs, one pair per set cell; an odd length throws
-                        // and drops this solution.
-                        figExp.SetAt(cells[icell], cells[icell + 1], 1);
-                    }
-                    sol.SetExportAt(i, figExp);
+                    sol.SetExportAt(i, this.ReadFigureExp(binReader));
                 }
                 return sol;
             }
@@ -103,37 +80,7 @@ namespace Pentamino
 
             for (int i = 0; i < 12; i++)
             {
-                FigureExp figExp = sol.GetExportAt(i);
-
-                this.WriteTag(binWriter, FCC_FigExportX);
-                this.WriteNumber(binWriter, figExp.OffsetX);
-
-                this.WriteTag(binWriter, FCC_FigExportY);
-                this.WriteNumber(binWriter, figExp.OffsetY);
-
-                this.WriteTag(binWriter, FCC_FigExportType);
-                this.WriteNumber(binWriter, (int)figExp.Type);
-
-                this.WriteTag(binWriter, FCC_FigExportCells);
-
-                // Declares exactly 10 bytes, so every figure must have exactly five set cells in
-                // its 5x5 grid.
-                int dataLength = 5 * 2; // 5 set cells, each stored as byte indexes (x, y)
-                binWriter.Write(dataLength);
-
-                // Row by row, each cell written as (column, row), the (x, y) order LoadSolution
-                // passes to SetAt.
-                for (int r = 0; r < 5; r++)
-                {
-                    for (int c = 0; c < 5; c++)
-                    {
-                        if (figExp.GetAt(c, r) != 0)
-                        {
-                            binWriter.Write((byte)c);
-                            binWriter.Write((byte)r);
-                        }
-                    }
-                }
+                this.WriteFigureExp(binWriter, sol.GetExportAt(i));
             }
         }
 
