@@ -1,4 +1,6 @@
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Pentamino.Tests
@@ -55,6 +57,11 @@ namespace Pentamino.Tests
             Assert.Equal(x, figs[0].X);
             Assert.Equal(y, figs[0].Y);
 
+            // A mouse moving with no button down is no drag
+            typeof(PadViewDlg).GetMethod("PadViewDlg_MouseMove", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Program.Manager.PadViewDlg, new object[] { null, new MouseEventArgs(MouseButtons.None, 0, 5, 5, 0) });
+            Assert.Equal(x, figs[0].X);
+
             // The picked figure comes on top; dropped over the docked one it lies above it
             figs[9].MoveTo(-200, 0);
             TestPad.Drag(m_view, figs[9], x, y);
@@ -96,6 +103,33 @@ namespace Pentamino.Tests
             // Any other stroke deselects
             TestPad.Stroke(m_view, 150, 150, 150, 150);
             Assert.Null(Figure.SelectedFigure);
+        }
+
+        [Fact]
+        public void ScatteredFiguresHoldOnlyTheCellsTheyCover()
+        {
+            TestPad.ClearField(m_view, null);
+            DockAt(0);
+            DockAt(4);
+            m_view.ScatterFigures();
+
+            Sketch sk = TestPad.Pad(m_view).GetSketch();
+            int held = 0;
+            foreach (byte c in sk.Cells)
+                if (c > 1)
+                    held++;
+            int covered = 0;
+            foreach (Figure f in TestPad.Figures(m_view))
+            {
+                if (!f.Docked)
+                    continue;
+                FigureExp fe = f.Export(0, 0, true);
+                for (int y = 0; y < 5; y++)
+                    for (int x = 0; x < 5; x++)
+                        if (fe.GetAt(x, y) != 0 && sk.Cells[fe.OffsetX + x, fe.OffsetY + y] > 1)
+                            covered++;
+            }
+            Assert.Equal(held, covered);
         }
 
         [Fact]
