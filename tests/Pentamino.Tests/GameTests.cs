@@ -135,7 +135,9 @@ namespace Pentamino.Tests
         [Fact]
         public void DockedFigureIgnoresGestures()
         {
+            TestPad.ClearField(m_view, null);
             Figure f = DockAt(0);
+            Assert.True(f.Docked);
             string shape = TestPad.Shape(f);
             TestPad.Stroke(m_view, 150, 200, 220, 200);
             Assert.Equal(shape, TestPad.Shape(f));
@@ -193,6 +195,7 @@ namespace Pentamino.Tests
         [Fact]
         public void PostponedGameResumesAlsoAfterARestartAndANewGameDeletesIt()
         {
+            TestPad.ClearField(m_view, null);
             DockAt(3);
             DockAt(7);
             TestPad.Figures(m_view)[5].MoveTo(13, 27);
