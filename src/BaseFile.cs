@@ -214,6 +214,24 @@ namespace Pentamino
             return figExp;
         }
 
+        // The size of one figure's chunk, as WriteFigureExp writes it
+        protected int GetDataSize()
+        {
+            // 3 * 12 bytes for the X, Y and type triplets plus 18 for cells (4 tag, 4 size, 10
+            // data) gives 54.
+            int length = 0;
+            
+            length += 3 * 4; // offset x: tag, size and value
+
+            length += 3 * 4; // offset y: tag, size and value
+
+            length += 3 * 4; // type: tag, size and value
+                
+            length += 18; // cells: tag, size and 5 cells with two byte indexes (x, y)
+
+            return length;
+        }
+
         protected void WriteFigureExp(BinaryWriter binWriter, FigureExp figExp)
         {
             this.WriteTag(binWriter, FCC_FigExportX);

@@ -83,22 +83,5 @@ namespace Pentamino
                 this.WriteFigureExp(binWriter, sol.GetExportAt(i));
             }
         }
-
-        private int GetDataSize()
-        {
-            // 3 * 12 bytes for the X, Y and type triplets plus 18 for cells (4 tag, 4 size, 10
-            // data) gives 54.
-            int length = 0;
-            
-            length += 3 * 4; // offset x: tag, size and value
-
-            length += 3 * 4; // offset y: tag, size and value
-
-            length += 3 * 4; // type: tag, size and value
-                
-            length += 18; // cells: tag, size and 5 cells with two byte indexes (x, y)
-
-            return length;
-        }
     }
 }

@@ -35,9 +35,8 @@ namespace Pentamino
 
             foreach (Figure fig in figures)
             {
-                // 3 * 12 bytes for the X, Y and type triplets plus 18 for the cells
                 WriteTag(binWriter, FCC_FigureExp);
-                binWriter.Write(3 * 12 + 18);
+                binWriter.Write(GetDataSize());
                 WriteFigureExp(binWriter, fig.Export(0, 0, false));
             }
         }
