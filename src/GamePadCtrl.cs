@@ -159,6 +159,19 @@ namespace Pentamino
                     fIntersectionExists = true;
                 }
             }
+            // DrawFigures paints levels up to twelve only: with a figure beneath already there,
+            // the others are renumbered from one in the order they are drawn.
+            if (maxLevel >= NumberOfFigures)
+            {
+                List<Figure> drawOrder = new List<Figure>();
+                for (int l = 1; l <= NumberOfFigures; l++)
+                    foreach (Figure f in m_figures)
+                        if (!Figure.SelectedFigure.Equals(f) && f.Level == l)
+                            drawOrder.Add(f);
+                maxLevel = 0;
+                foreach (Figure f in drawOrder)
+                    f.SetLevel(++maxLevel);
+            }
             Figure.SelectedFigure.SetLevel(maxLevel + 1);
 
             if (fToBoard)

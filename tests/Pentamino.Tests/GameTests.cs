@@ -68,6 +68,19 @@ namespace Pentamino.Tests
             Assert.False(figs[9].Docked);
             Assert.True(figs[0].Docked);
             Assert.True(figs[9].Level > figs[0].Level);
+
+            // Tapped in turn where each lies alone, the tapped one comes on top and stays drawn
+            System.Drawing.Rectangle field = TestPad.Field<System.Drawing.Rectangle>(m_view, "m_fieldRect");
+            for (int i = 0; i < 14; i++)
+            {
+                Figure tapped = figs[i % 2 == 0 ? 0 : 9];
+                Figure other = figs[i % 2 == 0 ? 9 : 0];
+                int ty = field.Top + y + (i % 2 == 0 ? 15 : 25);
+                m_view.OnTipDown(field.Left + x + 35, ty);
+                m_view.OnTipUp(field.Left + x + 35, ty);
+                Assert.True(tapped.Level > other.Level);
+                Assert.True(tapped.Level <= 12);
+            }
         }
 
         [Fact]
