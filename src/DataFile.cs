@@ -139,11 +139,11 @@ namespace Pentamino
         {
             InfoHeader ih = null;
 
-            // On a missing signature, the reader is left open until the next open or close.
             if (OpenFileObject(path, false))
             {
                 if (!m_infoData.ReadSignature(m_fileObj.BinReader))
                 {
+                    CloseFileObject(false);
                     return null;
                 }
                 if (m_infoData.FindInfoData(m_fileObj.BinReader))
@@ -165,6 +165,7 @@ namespace Pentamino
                     Sketch sk = null;
                     if (!m_sketchData.ReadSignature(m_fileObj.BinReader))
                     {
+                        CloseFileObject(false);
                         return null;
                     }
                     if (m_sketchData.FindSketchData(m_fileObj.BinReader))
@@ -223,7 +224,10 @@ namespace Pentamino
                 throw new System.Exception("Cannot open file.");
 
             if (!m_infoData.ReadSignature(m_fileObj.BinReader))
+            {
+                CloseFileObject(false);
                 throw new System.Exception("Cannot add new data (bad file).");
+            }
 
             InfoHeader infoHeader = null;
             if (m_infoData.FindInfoData(m_fileObj.BinReader))
@@ -233,7 +237,10 @@ namespace Pentamino
             if (m_sketchData.FindSketchData(m_fileObj.BinReader))
                 sketch = m_sketchData.LoadData(m_fileObj.BinReader);
             else
+            {
+                CloseFileObject(false);
                 throw new System.Exception("Cannot add new data (no sketch).");
+            }
 
             List<Solution> solutions = m_solutionData.LoadSolutions(m_fileObj.BinReader);
             int nSolutions = 0;

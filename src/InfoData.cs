@@ -24,13 +24,14 @@ namespace Pentamino
     {
         public PuzzleItem GetPuzzleItem(string filePath)
         {
+            BinaryReader binReader = null;
             try
             {
                 PuzzleItem item = null;
 
-                // The reader is closed only on the normal path; any failure is rethrown as one
-                // generic exception.
-                BinaryReader binReader = new BinaryReader(File.Open(filePath, FileMode.Open));
+                // The reader is closed on either path; any failure is rethrown as one generic
+                // exception.
+                binReader = new BinaryReader(File.Open(filePath, FileMode.Open));
                 if (ReadSignature(binReader))
                 {
                     // Skip to data
@@ -55,6 +56,8 @@ namespace Pentamino
             }
             catch (System.Exception)
             {
+                if (binReader != null)
+                    binReader.Close();
                 throw new System.Exception("Failed load puzzle info.");
             }
         } // GetPuzzleItem
