@@ -59,8 +59,8 @@ namespace Pentamino
 
         public void SaveSolutions(BinaryWriter binWriter, Solution[] sols)
         {
-            // 8 covers each SOL1 tag and its size field.
-            int length = (8 + this.GetDataSize()) * sols.Length;
+            // 8 covers each SOL1 tag and its size field, then twelve figure chunks.
+            int length = (8 + 12 * this.GetDataSize()) * sols.Length;
 
             this.WriteTag(binWriter, FCC_Solutions);
             binWriter.Write(length);
@@ -73,7 +73,7 @@ namespace Pentamino
 
         private void SaveSolution(BinaryWriter binWriter, Solution sol)
         {
-            int length = this.GetDataSize();
+            int length = 12 * this.GetDataSize();
 
             this.WriteTag(binWriter, FCC_Solution);
             binWriter.Write(length);
