@@ -31,6 +31,7 @@ namespace Pentamino
         public bool LoadSolutions(string path)
         {
             m_solCurrentIdx = 0;
+            m_solTotalNum = 0;
             LoadSketch(path);
             m_solutions = Program.Manager.DataFile.LoadSolutions(path);
             if (m_solutions == null)
