@@ -74,8 +74,8 @@ namespace Pentamino
             double dy = ptBeg.Y - ptEnd.Y;
 
             // Normal form of the line through the first and last points: |cos*x + sin*y + c| is
-            // each point's distance from it. This is still reached when the end equals the start,
-            // and then expr is zero.
+            // each point's distance from it. When the end equals the start, expr is zero and each
+            // point's distance from the start is taken instead.
             double expr = Math.Sqrt(dx * dx + dy * dy);
             double cos = (ptBeg.Y - ptEnd.Y) / expr;
             double sin = (ptEnd.X - ptBeg.X) / expr;
@@ -85,7 +85,7 @@ namespace Pentamino
             double D;
             foreach (Point pt in m_trace)
             {
-                D = Math.Abs(cos*pt.X + sin*pt.Y + c);
+                D = expr == 0 ? Math.Sqrt(SqrDistance(pt, ptBeg)) : Math.Abs(cos*pt.X + sin*pt.Y + c);
                 if (D > maxD)
                     maxD = D;
             }
