@@ -42,6 +42,8 @@ namespace Pentamino
 				{
 					components.Dispose();
 				}
+				m_imageCanvas.Dispose();
+				m_preview.Dispose();
 			}
 			base.Dispose(disposing);
 		}
@@ -328,7 +330,7 @@ namespace Pentamino
 		private void SetPreview(Sketch sk)
 		{
             // Filled white first so the previous puzzle does not show through the new drawing.
-            m_imageCanvas.FillRectangle(new SolidBrush(Color.White), 0, 0, pictureBox.Width, pictureBox.Height );
+            m_imageCanvas.FillRectangle(Brushes.White, 0, 0, pictureBox.Width, pictureBox.Height );
 
 			if (sk != null)
 			{

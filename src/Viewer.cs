@@ -510,6 +510,8 @@ namespace Pentamino
             m_bitmap = new Bitmap(m_width, m_height);
             m_graphics = Graphics.FromImage(m_bitmap);
 
+            if (m_backBrush != null)
+                m_backBrush.Dispose();
             m_backBrush = new SolidBrush(Color.LightYellow);
 
             m_padCtrl = padControl;
@@ -632,11 +634,12 @@ namespace Pentamino
             // A tap and a drag are told apart by grid cell, not by pixel distance. If the stylus
             // goes down and up inside the same cell, that cell is toggled; otherwise the trace is
             // treated as a gesture. For example, with m_fieldRect.Left = 10 and m_cellWidth = 20,
-            // x = 35 gives (35 - 10) / 20 = 1, so it lands in column 1.
-            int xIdx1 = (m_clickedX - m_fieldRect.Left) / m_cellWidth;
-            int yIdx1 = (m_clickedY - m_fieldRect.Top) / m_cellWidth;
-            int xIdx = (x - m_fieldRect.Left) / m_cellWidth;
-            int yIdx = (y - m_fieldRect.Top) / m_cellWidth;
+            // x = 35 gives (35 - 10) / 20 = 1, so it lands in column 1; rounding down, x = 5 gives
+            // column -1, outside the field.
+            int xIdx1 = (int)Math.Floor((double)(m_clickedX - m_fieldRect.Left) / m_cellWidth);
+            int yIdx1 = (int)Math.Floor((double)(m_clickedY - m_fieldRect.Top) / m_cellWidth);
+            int xIdx = (int)Math.Floor((double)(x - m_fieldRect.Left) / m_cellWidth);
+            int yIdx = (int)Math.Floor((double)(y - m_fieldRect.Top) / m_cellWidth);
             // A drag that ends in the cell where it started still counts as a tap, so a gesture
             // must cross at least one cell boundary to be recognized.
             if (xIdx1 == xIdx && yIdx1 == yIdx)
