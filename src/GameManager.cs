@@ -40,12 +40,12 @@ namespace Pentamino
             get { return DataFile.Instance(); }
         }
 
-        public string GetPathToGameSate()
+        public string GetPathToGameState()
         {
             return m_pathToGameState;
         }
 
-        public Stylus StylosRecognizer
+        public Stylus StylusRecognizer
         {
             get { return m_stylus; }
         }

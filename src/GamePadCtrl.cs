@@ -223,7 +223,7 @@ namespace Pentamino
             try
             {
                 // Save the sketch path, the sketch, the figures and their positions.
-                string filePath = Program.Manager.GetPathToGameSate();
+                string filePath = Program.Manager.GetPathToGameState();
                 Program.Manager.DataFile.SaveGameState(filePath,
                                                        m_pathToSketch,
                                                        m_figures);
@@ -237,7 +237,7 @@ namespace Pentamino
 
         public void DeleteGameState()
         {
-            string filePath = Program.Manager.GetPathToGameSate();
+            string filePath = Program.Manager.GetPathToGameState();
             Program.Manager.DataFile.DeleteFile(filePath);
         }
 
@@ -245,7 +245,7 @@ namespace Pentamino
         {
             try
             {
-                string filePath = Program.Manager.GetPathToGameSate();
+                string filePath = Program.Manager.GetPathToGameState();
                 GameStateInfo gsInfo = Program.Manager.DataFile.LoadGameState(filePath);
 
                 if (gsInfo == null)

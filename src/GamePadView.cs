@@ -65,14 +65,14 @@ namespace Pentamino
                 m_scratchingCmd = false;
                 // The picked figure is lifted to the top level before it is drawn.
                 pad.CorrectLevels();
-                Program.Manager.StylosRecognizer.SetFigurePoint(new Point(x, y));
+                Program.Manager.StylusRecognizer.SetFigurePoint(new Point(x, y));
             }
             else
             {
                 m_scratchingCmd = true;
                 m_clickedX = x;
                 m_clickedY = y;
-                Program.Manager.StylosRecognizer.StartNewTrace(new Point(x, y));
+                Program.Manager.StylusRecognizer.StartNewTrace(new Point(x, y));
             }
             ReDraw();
         }
@@ -82,7 +82,7 @@ namespace Pentamino
             if (m_scratchingCmd)
             {
                 m_scratchingCmd = false;
-                StylusCommand scrcmd = Program.Manager.StylosRecognizer.RecognizeGesture();
+                StylusCommand scrcmd = Program.Manager.StylusRecognizer.RecognizeGesture();
                 switch (scrcmd)
                 {
                     case StylusCommand.CurvedLine:
@@ -145,7 +145,7 @@ namespace Pentamino
         {
             if (m_scratchingCmd)
             {
-                Program.Manager.StylosRecognizer.AddPointToTrace(new Point(x, y));
+                Program.Manager.StylusRecognizer.AddPointToTrace(new Point(x, y));
             }
             else
             {

@@ -82,14 +82,14 @@ namespace Pentamino
 
                 // The recognizer uses this point later to decide on which side of a diagonal
                 // stroke the figure lies.
-                Program.Manager.StylosRecognizer.SetFigurePoint(new Point(x, y));
+                Program.Manager.StylusRecognizer.SetFigurePoint(new Point(x, y));
             }
             else
             {
                 m_scratchingCmd = true;
                 m_clickedX = x;
                 m_clickedY = y;
-                Program.Manager.StylosRecognizer.StartNewTrace(new Point(x, y));
+                Program.Manager.StylusRecognizer.StartNewTrace(new Point(x, y));
             }
 
             ReDraw();
@@ -104,7 +104,7 @@ namespace Pentamino
             if (m_scratchingCmd)
             {
                 m_scratchingCmd = false;
-                StylusCommand cmd = Program.Manager.StylosRecognizer.RecognizeGesture();
+                StylusCommand cmd = Program.Manager.StylusRecognizer.RecognizeGesture();
                 switch (cmd)
                 {
                     case StylusCommand.LeftStroke:
@@ -152,7 +152,7 @@ namespace Pentamino
         {
             if (m_scratchingCmd)
             {
-                Program.Manager.StylosRecognizer.AddPointToTrace(new Point(x, y));
+                Program.Manager.StylusRecognizer.AddPointToTrace(new Point(x, y));
             }
             else
             {

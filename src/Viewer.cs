@@ -139,9 +139,9 @@ namespace Pentamino
             dlg.ShowDialog();
             if (dlg.DialogResult == DialogResult.OK)
             {
-                string neme = dlg.PuzzleName;
+                string name = dlg.PuzzleName;
                 string author = dlg.PuzzleAuthor;
-                if (ev.SaveSketch(neme, author) == true)
+                if (ev.SaveSketch(name, author) == true)
                 {
                     string message = ResourceEng.IDS_SOLUTIONSAVED;
                     string caption = ResourceEng.IDS_GAMENAME;
@@ -298,14 +298,14 @@ namespace Pentamino
         }
 
         /// <summary>
-        /// AtUpperBound selects which end of the solution list was reached, and therefore which
+        /// atUpperBound selects which end of the solution list was reached, and therefore which
         /// message is shown.
         /// </summary>
-        public void ShowNoMoreSolutions(bool AtUpperBound)
+        public void ShowNoMoreSolutions(bool atUpperBound)
         {
             string caption = ResourceEng.IDS_GAMENAME;
             string message;
-            if (AtUpperBound == true)
+            if (atUpperBound == true)
             {
                 message = ResourceEng.IDS_NOSOLATUPPER;
             }
@@ -626,7 +626,7 @@ namespace Pentamino
         {
             m_clickedX = x;
             m_clickedY = y;
-            Program.Manager.StylosRecognizer.StartNewTrace(new Point(x, y));
+            Program.Manager.StylusRecognizer.StartNewTrace(new Point(x, y));
         }
 
         public override void OnTipUp(int x, int y)
@@ -654,7 +654,7 @@ namespace Pentamino
             else
             {
                 // evaluate the gesture
-                StylusCommand command = Program.Manager.StylosRecognizer.RecognizeGesture();
+                StylusCommand command = Program.Manager.StylusRecognizer.RecognizeGesture();
 
                 switch (command)
                 {
@@ -676,7 +676,7 @@ namespace Pentamino
 
         public override void OnTipMove(int x, int y)
         {
-            Program.Manager.StylosRecognizer.AddPointToTrace(new Point(x, y));
+            Program.Manager.StylusRecognizer.AddPointToTrace(new Point(x, y));
         }
 
         public void ClearPad()

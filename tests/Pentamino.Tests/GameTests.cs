@@ -241,9 +241,9 @@ namespace Pentamino.Tests
         {
             Assert.False(m_view.LoadGameState());
 
-            File.Copy(m_path, Program.Manager.GetPathToGameSate());
+            File.Copy(m_path, Program.Manager.GetPathToGameState());
             Assert.False(m_view.LoadGameState());
-            Assert.Null(Program.Manager.DataFile.LoadGameState(Program.Manager.GetPathToGameSate()));
+            Assert.Null(Program.Manager.DataFile.LoadGameState(Program.Manager.GetPathToGameState()));
         }
     }
 }
