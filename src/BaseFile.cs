@@ -70,8 +70,8 @@ namespace Pentamino
 			if (this.CheckForTag(binReader, FCC_RIFF) == false)
 				return false;
 
-			int fileSize = binReader.ReadInt32();
-			if (fileSize != m_refSignature.Length)
+			int signatureSize = binReader.ReadInt32();
+			if (signatureSize != m_refSignature.Length)
 				return false;
 
 			byte[] sign = binReader.ReadBytes(m_refSignature.Length);
@@ -108,10 +108,10 @@ namespace Pentamino
 			{
 				// The prefix is a byte count, twice the char count, as WriteString stores it: 10
 				// for a 5-char string.
-				int charCount = binReader.ReadInt32();
-				int shortCount  = charCount / 2;
-				char[] temp = new char[shortCount];
-				temp = binReader.ReadChars(shortCount);
+				int byteCount = binReader.ReadInt32();
+				int charCount = byteCount / 2;
+				char[] temp = new char[charCount];
+				temp = binReader.ReadChars(charCount);
 				str = new string(temp);
 			}
 			catch (EndOfStreamException)

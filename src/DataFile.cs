@@ -125,14 +125,14 @@ namespace Pentamino
             string[] names = System.IO.Directory.GetFiles(m_dataPath, "*.ppz");
             foreach (string name in names)
             {
-                string nmWithoutExt1 = System.IO.Path.GetFileNameWithoutExtension(name);
+                string nameWithoutExt = System.IO.Path.GetFileNameWithoutExtension(name);
                 // A .ppz file whose name is not a number throws here.
-                int nm1 = System.Convert.ToInt32(nmWithoutExt1);
-                if (nm1 > maxFileNumber)
-                    maxFileNumber = nm1;
+                int fileNumber = System.Convert.ToInt32(nameWithoutExt);
+                if (fileNumber > maxFileNumber)
+                    maxFileNumber = fileNumber;
             }
-            string num = string.Format("{0:D8}.ppz", maxFileNumber + 1);
-            return (m_dataPath + num);
+            string fileName = string.Format("{0:D8}.ppz", maxFileNumber + 1);
+            return (m_dataPath + fileName);
         }
 
         public InfoHeader LoadInfoHeader(string path)

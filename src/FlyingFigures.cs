@@ -324,9 +324,9 @@ namespace Pentamino
             /// </summary>
             private void ChangeDirection(XDirection horiz, YDirection vert)
             {
-                int dir1 = m_random.Next(3);
-                int dir2 = m_random.Next(7);
-                int dir3 = m_random.Next(16);
+                int quarterDir = m_random.Next(3);
+                int halfDir = m_random.Next(7);
+                int anyDir = m_random.Next(16);
 
                 switch (horiz)
                 {
@@ -334,16 +334,16 @@ namespace Pentamino
                         switch (vert)
                         {
                             case YDirection.Any:
-                                UpdateParameters(dir3);
+                                UpdateParameters(anyDir);
                                 break;
                             case YDirection.Down:
                                 // Down alone: 9 + 0..6 gives 9..15, all with a downward component.
-                                dir2 += 9;
-                                UpdateParameters(dir2);
+                                halfDir += 9;
+                                UpdateParameters(halfDir);
                                 break;
                             default:
-                                dir2 += 1;
-                                UpdateParameters(dir2);
+                                halfDir += 1;
+                                UpdateParameters(halfDir);
                                 break;
                         }
                         break;
@@ -351,16 +351,16 @@ namespace Pentamino
                         switch (vert)
                         {
                             case YDirection.Any:
-                                dir2 += 5;
-                                UpdateParameters(dir2);
+                                halfDir += 5;
+                                UpdateParameters(halfDir);
                                 break;
                             case YDirection.Down:
-                                dir1 += 9;
-                                UpdateParameters(dir1);
+                                quarterDir += 9;
+                                UpdateParameters(quarterDir);
                                 break;
                             default:
-                                dir1 += 5;
-                                UpdateParameters(dir1);
+                                quarterDir += 5;
+                                UpdateParameters(quarterDir);
                                 break;
                         }
                         break;
@@ -368,19 +368,19 @@ namespace Pentamino
                         switch (vert)
                         {
                             case YDirection.Any:
-                                dir2 += 13;
+                                halfDir += 13;
                                 // 13..19 wraps to 13..15 and 0..3, so every pick moves right.
-                                if (dir2 > 15)
-                                    dir2 -= 16;
-                                UpdateParameters(dir2);
+                                if (halfDir > 15)
+                                    halfDir -= 16;
+                                UpdateParameters(halfDir);
                                 break;
                             case YDirection.Down:
-                                dir1 += 13;
-                                UpdateParameters(dir1);
+                                quarterDir += 13;
+                                UpdateParameters(quarterDir);
                                 break;
                             default:
-                                dir1 += 1;
-                                UpdateParameters(dir1);
+                                quarterDir += 1;
+                                UpdateParameters(quarterDir);
                                 break;
                         }
                         break;

@@ -74,26 +74,26 @@ namespace Pentamino
             double dy = ptBeg.Y - ptEnd.Y;
 
             // Normal form of the line through the first and last points: |cos*x + sin*y + c| is
-            // each point's distance from it. When the end equals the start, expr is zero and each
-            // point's distance from the start is taken instead.
-            double expr = Math.Sqrt(dx * dx + dy * dy);
-            double cos = (ptBeg.Y - ptEnd.Y) / expr;
-            double sin = (ptEnd.X - ptBeg.X) / expr;
-            double c = (ptBeg.X * ptEnd.Y - ptBeg.Y * ptEnd.X) / expr;
+            // each point's distance from it. When the end equals the start, chordLength is zero
+            // and each point's distance from the start is taken instead.
+            double chordLength = Math.Sqrt(dx * dx + dy * dy);
+            double cos = (ptBeg.Y - ptEnd.Y) / chordLength;
+            double sin = (ptEnd.X - ptBeg.X) / chordLength;
+            double c = (ptBeg.X * ptEnd.Y - ptBeg.Y * ptEnd.X) / chordLength;
 
-            double maxD = 0.0;
-            double D;
+            double maxDistance = 0.0;
+            double distance;
             foreach (Point pt in m_trace)
             {
-                D = expr == 0 ? Math.Sqrt(SqrDistance(pt, ptBeg)) : Math.Abs(cos*pt.X + sin*pt.Y + c);
-                if (D > maxD)
-                    maxD = D;
+                distance = chordLength == 0 ? Math.Sqrt(SqrDistance(pt, ptBeg)) : Math.Abs(cos*pt.X + sin*pt.Y + c);
+                if (distance > maxDistance)
+                    maxDistance = distance;
             }
 
 
             // A stroke counts as straight only if no point strays one cell width or more from the
             // chord.
-            if (maxD < m_maxDeviation)
+            if (maxDistance < m_maxDeviation)
             {
                 // Check the line direction: horiz, vert or diag
                 LineDirection d = RecognizeLine(ptBeg, ptEnd);
@@ -188,15 +188,15 @@ namespace Pentamino
         private PointPosition GetPointPosition(Point point, Point lineBeg, Point lineEnd)
         {
             // vector product lineBeg->lineEnd x lineBeg->point
-            int arhA_x = lineEnd.X - lineBeg.X;
-            int arhA_y = lineEnd.Y - lineBeg.Y;
+            int lineX = lineEnd.X - lineBeg.X;
+            int lineY = lineEnd.Y - lineBeg.Y;
 
-            int arhB_x = point.X - lineBeg.X;
-            int arhB_y = point.Y - lineBeg.Y;
+            int pointX = point.X - lineBeg.X;
+            int pointY = point.Y - lineBeg.Y;
 
             // Sign of the cross product of the line and the point vector. In screen coordinates,
             // where y grows downward, positive means the right side of the direction of travel.
-            if (arhA_x * arhB_y > arhA_y * arhB_x)
+            if (lineX * pointY > lineY * pointX)
                 return PointPosition.RightSide;
             else
                 return PointPosition.LeftSide;

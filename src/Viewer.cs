@@ -636,18 +636,18 @@ namespace Pentamino
             // treated as a gesture. For example, with m_fieldRect.Left = 10 and m_cellWidth = 20,
             // x = 35 gives (35 - 10) / 20 = 1, so it lands in column 1; rounding down, x = 5 gives
             // column -1, outside the field.
-            int xIdx1 = (int)Math.Floor((double)(m_clickedX - m_fieldRect.Left) / m_cellWidth);
-            int yIdx1 = (int)Math.Floor((double)(m_clickedY - m_fieldRect.Top) / m_cellWidth);
+            int xDownIdx = (int)Math.Floor((double)(m_clickedX - m_fieldRect.Left) / m_cellWidth);
+            int yDownIdx = (int)Math.Floor((double)(m_clickedY - m_fieldRect.Top) / m_cellWidth);
             int xIdx = (int)Math.Floor((double)(x - m_fieldRect.Left) / m_cellWidth);
             int yIdx = (int)Math.Floor((double)(y - m_fieldRect.Top) / m_cellWidth);
             // A drag that ends in the cell where it started still counts as a tap, so a gesture
             // must cross at least one cell boundary to be recognized.
-            if (xIdx1 == xIdx && yIdx1 == yIdx)
+            if (xDownIdx == xIdx && yDownIdx == yIdx)
             {
                 EditPadCtrl ctrl = m_padCtrl as EditPadCtrl;
                 if (ctrl != null)
                 {
-                    ctrl.TurnOverCell(xIdx1, yIdx1);
+                    ctrl.TurnOverCell(xDownIdx, yDownIdx);
                     ReDraw();
                 }
             }
@@ -732,22 +732,22 @@ namespace Pentamino
             // Each counter mark takes a slot of m_width / 60 pixels and is drawn half a slot wide,
             // from right to left. For example, a width of 240 gives 4-pixel slots and 2-pixel
             // marks. Free cells are shown near the top edge and used cells near the bottom edge.
-            int minSize = m_width / EditPadCtrl.MaxNumOfCells;
-            int size2 = minSize / 2;
-            int size3 = m_cellWidth;
-            int x = m_width - minSize;
+            int slotWidth = m_width / EditPadCtrl.MaxNumOfCells;
+            int markWidth = slotWidth / 2;
+            int markHeight = m_cellWidth;
+            int x = m_width - slotWidth;
             int y = m_cellWidth / 2;
             for (int i = 0; i < freeCount; i++)
             {
-                m_graphics.FillRectangle(m_countFreeBrush, x, y, size2, size3);
-                x -= minSize;
+                m_graphics.FillRectangle(m_countFreeBrush, x, y, markWidth, markHeight);
+                x -= slotWidth;
             }
-            x = m_width - minSize;
+            x = m_width - slotWidth;
             y = m_height - 3 * m_cellWidth / 2;
             for (int i = 0; i < usedCount; i++)
             {
-                m_graphics.FillRectangle(m_countUsedBrush, x, y, size2, size3);
-                x -= minSize;
+                m_graphics.FillRectangle(m_countUsedBrush, x, y, markWidth, markHeight);
+                x -= slotWidth;
             }
         }
 
