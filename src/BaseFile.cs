@@ -110,9 +110,7 @@ namespace Pentamino
 				// for a 5-char string.
 				int byteCount = binReader.ReadInt32();
 				int charCount = byteCount / 2;
-				char[] temp = new char[charCount];
-				temp = binReader.ReadChars(charCount);
-				str = new string(temp);
+				str = new string(binReader.ReadChars(charCount));
 			}
 			catch (EndOfStreamException)
 			{

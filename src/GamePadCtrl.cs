@@ -208,9 +208,7 @@ namespace Pentamino
         {
             try
             {
-                bool fSaved = Program.Manager.DataFile.SaveSolution(m_pathToSketch,
-                                                                    m_figures);
-                return fSaved;
+                return Program.Manager.DataFile.SaveSolution(m_pathToSketch, m_figures);
             }
             catch (System.Exception)
             {
@@ -330,8 +328,7 @@ namespace Pentamino
                         // Block corners are stored in pixels, not in cells.
                         int x = i * m_cellWidth;
                         int y = j * m_cellWidth;
-                        Block bl = new Block(x, y);
-                        freeList.Add(bl);
+                        freeList.Add(new Block(x, y));
                     }
                 }
             }

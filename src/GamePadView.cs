@@ -86,12 +86,9 @@ namespace Pentamino
                 switch (scrcmd)
                 {
                     case StylusCommand.CurvedLine:
-                        Point clickedPoint = new Point();
-                        clickedPoint.X = m_clickedX;
-                        clickedPoint.Y = m_clickedY;
                         // A curved-line gesture opens the game menu at the point where the trace
                         // began.
-                        Program.Manager.PadViewDlg.ShowGameContextMenu(clickedPoint);
+                        Program.Manager.PadViewDlg.ShowGameContextMenu(new Point(m_clickedX, m_clickedY));
                         break;
                     case StylusCommand.MirrorOnHoriz:
                         // Docked figures are left unchanged by gestures; they have to be moved off

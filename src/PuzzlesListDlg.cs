@@ -312,15 +312,12 @@ namespace Pentamino
 		}
 		private string GetPathToSelectedPuzzle()
 		{
-			string fileToLoad = null;
-
 			int i = this.listBox.SelectedIndex;
 			if (i < 0)
 				return null;
 
 			PuzzleItem item = this.listBox.Items[i] as PuzzleItem;
-			fileToLoad = item.FilePath;
-			return fileToLoad;
+			return item.FilePath;
 		}
 
 		#endregion Event handlers
@@ -334,9 +331,7 @@ namespace Pentamino
 
 			if (sk != null)
 			{
-                int width = pictureBox.Width;
-                int height = pictureBox.Height;
-				sk.Draw(m_imageCanvas, width, height);
+				sk.Draw(m_imageCanvas, pictureBox.Width, pictureBox.Height);
 			}
 			// Assigned after each redraw so the picture box shows the updated bitmap.
 			pictureBox.Image = m_preview;

@@ -26,7 +26,7 @@ namespace Pentamino
             {
                 for (int x = 0; x < SizeX; x++)
                 {
-                    Cells[x, y] = (byte)0;
+                    Cells[x, y] = 0;
                 }
             }
         } // ClearSketch
@@ -46,7 +46,7 @@ namespace Pentamino
             {
                 for (int x = 0; x < SizeX; x++)
                 {
-                    if (Cells[x, y] != (byte)0)
+                    if (Cells[x, y] != 0)
                     {
                         num++;
                     }
@@ -70,7 +70,7 @@ namespace Pentamino
             {
                 for (int x = 0; x < SizeX; x++)
                 {
-                    if (Cells[x, y] != (byte)0)
+                    if (Cells[x, y] != 0)
                     {
                         int rx = xOffset + x * cellWidth;
                         int ry = yOffset + y * cellWidth;

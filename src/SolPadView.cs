@@ -119,10 +119,7 @@ namespace Pentamino
                         break;
                     // The menu opens where the stroke began, not where the pen was lifted.
                     case StylusCommand.CurvedLine:
-                        Point pt = new Point();
-                        pt.X = m_clickedX;
-                        pt.Y = m_clickedY;
-                        Program.Manager.PadViewDlg.ShowSolutionContextMenu(pt);
+                        Program.Manager.PadViewDlg.ShowSolutionContextMenu(new Point(m_clickedX, m_clickedY));
                         break;
                     default:
                         // Any other recognized command deselects the figure instead of acting on

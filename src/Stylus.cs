@@ -141,8 +141,8 @@ namespace Pentamino
         
         private double SqrDistance(Point pt1, Point pt2)
         {
-            double dx = (double)pt1.X - (double)pt2.X;
-            double dy = (double)pt1.Y - (double)pt2.Y;
+            double dx = pt1.X - pt2.X;
+            double dy = pt1.Y - pt2.Y;
             return dx*dx + dy*dy;
         }
 

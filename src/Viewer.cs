@@ -662,11 +662,7 @@ namespace Pentamino
                     // the stroke began, not where it ended. Every other recognized command is
                     // ignored here.
                     case StylusCommand.CurvedLine:
-                        Point point;
-                        point = new Point();
-                        point.X = m_clickedX;
-                        point.Y = m_clickedY;
-                        Program.Manager.PadViewDlg.ShowEditContextMenu(point);
+                        Program.Manager.PadViewDlg.ShowEditContextMenu(new Point(m_clickedX, m_clickedY));
                         break;
                     default:
                         break;
